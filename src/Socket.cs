@@ -4,7 +4,6 @@ using Android.Runtime;
 using Java.Interop;
 using Java.Lang;
 using Java.Net;
-using Java.Util.Concurrent;
 using Javax.Net.Ssl;
 
 namespace EngineIO.Client
