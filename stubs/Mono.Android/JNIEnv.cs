@@ -3,8 +3,6 @@
 // real HotSpot JVM loaded in-process by Java.Interop.JniRuntime. The calling thread is attached on
 // its first call; a pending Java exception is cleared and thrown as a C# exception.
 using System;
-using System.Linq;
-using System.Reflection;
 using System.Text;
 using Java.Interop;
 
@@ -34,7 +32,9 @@ namespace Android.Runtime
 			((delegate* unmanaged<IntPtr, void>) F (17)) (Env);
 			if (java_lang_object_toString == IntPtr.Zero)
 				java_lang_object_toString = GetMethodID (Java.Lang.Object.class_ref, "toString", "()Ljava/lang/String;");
-			throw new Exception (GetString (CallObjectMethod (e, java_lang_object_toString), JniHandleOwnership.TransferLocalRef));
+			string message = GetString (CallObjectMethod (e, java_lang_object_toString), JniHandleOwnership.TransferLocalRef);
+			DeleteLocalRef (e);
+			throw new Exception (message);
 		}
 
 		static byte[] Utf8 (string s) => Encoding.UTF8.GetBytes (s + "\0");
@@ -130,8 +130,6 @@ namespace Android.Runtime
 
 		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue* parms = null)
 			=> Check (((delegate* unmanaged<IntPtr, IntPtr, IntPtr, JValue*, IntPtr>) F (36)) (Env, jobject, jmethod, parms));
-		public static bool CallBooleanMethod (IntPtr jobject, IntPtr jmethod, JValue* parms = null)
-			=> Check (((delegate* unmanaged<IntPtr, IntPtr, IntPtr, JValue*, byte>) F (39)) (Env, jobject, jmethod, parms)) != 0;
 		public static void CallVoidMethod (IntPtr jobject, IntPtr jmethod, JValue* parms = null)
 		{
 			((delegate* unmanaged<IntPtr, IntPtr, IntPtr, JValue*, void>) F (63)) (Env, jobject, jmethod, parms);
