@@ -56,10 +56,13 @@ namespace EngineIO.Client.Tests
 		{
 			DateTime deadline = DateTime.UtcNow.AddSeconds (10);
 			lock (lines) {
-				for (List<JsonElement> hits; (hits = Lines (evt, id)).Count <= index; )
-					if (!Monitor.Wait (lines, deadline - DateTime.UtcNow > TimeSpan.Zero ? deadline - DateTime.UtcNow : TimeSpan.Zero))
+				List<JsonElement> hits;
+				while ((hits = Lines (evt, id)).Count <= index) {
+					TimeSpan left = deadline - DateTime.UtcNow;
+					if (left <= TimeSpan.Zero || !Monitor.Wait (lines, left))
 						throw new TimeoutException (evt + " " + id);
-				return Lines (evt, id) [index];
+				}
+				return hits [index];
 			}
 		}
 

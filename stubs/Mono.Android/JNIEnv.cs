@@ -11,7 +11,6 @@ namespace Android.Runtime
 	public static unsafe class JNIEnv
 	{
 		[ThreadStatic] static IntPtr env;
-		static IntPtr java_lang_object_toString;
 
 		static IntPtr Env => env != IntPtr.Zero ? env : (env = JniRuntime.AttachCurrentThread ());
 
@@ -30,9 +29,7 @@ namespace Android.Runtime
 			if (e == IntPtr.Zero)
 				return;
 			((delegate* unmanaged<IntPtr, void>) F (17)) (Env);
-			if (java_lang_object_toString == IntPtr.Zero)
-				java_lang_object_toString = GetMethodID (Java.Lang.Object.class_ref, "toString", "()Ljava/lang/String;");
-			string message = GetString (CallObjectMethod (e, java_lang_object_toString), JniHandleOwnership.TransferLocalRef);
+			string message = Java.Lang.Object.JavaToString (e);
 			DeleteLocalRef (e);
 			throw new Exception (message);
 		}

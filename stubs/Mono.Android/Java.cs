@@ -155,11 +155,13 @@ namespace Java.Lang
 			}
 		}
 
-		public override unsafe string ToString ()
+		public override string ToString () => JavaToString (Handle);
+
+		internal static unsafe string JavaToString (IntPtr handle)
 		{
 			if (id_toString == IntPtr.Zero)
 				id_toString = JNIEnv.GetMethodID (class_ref, "toString", "()Ljava/lang/String;");
-			return JNIEnv.GetString (JNIEnv.CallObjectMethod (Handle, id_toString), JniHandleOwnership.TransferLocalRef);
+			return JNIEnv.GetString (JNIEnv.CallObjectMethod (handle, id_toString), JniHandleOwnership.TransferLocalRef);
 		}
 
 		public static explicit operator string (Object value) => value == null ? null : JNIEnv.GetString (value.Handle, JniHandleOwnership.DoNotTransfer);
