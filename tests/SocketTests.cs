@@ -51,7 +51,7 @@ namespace EngineIO.Client.Tests
 				return lines.Where (l => l.GetProperty ("event").GetString () == evt && (id == null || l.GetProperty ("id").GetString () == id)).ToList ();
 		}
 
-		// The line number index of that event (for that socket id), waited for up to ten seconds.
+		// The index-th line (from 0) of that event (for that socket id), waited for up to ten seconds.
 		public JsonElement Wait (string evt, string id = null, int index = 0)
 		{
 			DateTime deadline = DateTime.UtcNow.AddSeconds (10);

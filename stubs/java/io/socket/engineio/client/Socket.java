@@ -1,5 +1,5 @@
 // Stand-in: small replacement of the engine.io client Socket (revision 3), written for this
-// binding from its Register signatures, ../shared/JOBS.md and ../shared/engine.io-protocol-3.md.
+// binding from its Register signatures and the engine.io protocol.
 // Every change of state runs on the one LOOP thread; blocking requests run on IO.
 package io.socket.engineio.client;
 

@@ -1,5 +1,5 @@
 // Stand-in: small replacement of the engine.io client's transports (revision 3), written for this
-// binding from ../shared/engine.io-protocol-3.md: polling over HttpURLConnection with b64=1 text
+// binding from the engine.io protocol: polling over HttpURLConnection with b64=1 text
 // payloads, and websocket over java.net.http. State is only touched on Socket.LOOP.
 package io.socket.engineio.client;
 
